@@ -105,7 +105,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
         // The accepted range tested here is 0.2 to 100.0.
         if (SettingsFromMyINI.fMoveSpeed > 100.0f || SettingsFromMyINI.fMoveSpeed < 0.2f)
         {
-            WindowsMessageBox("[Control], MoveSpeed is out of range (0.2...10.0)");
+            WindowsMessageBox("[Control], MoveSpeed is out of range (0.2...100.0)");
             QuitTheGame();
         }
 
@@ -481,7 +481,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
     public bool bPointerMasterButtonRClicked;
     public uint dwPointerMasterCamera;
     SafeFileHandle sHandle;
-    IntPtr hHandle;
+    // INVALID_HANDLE_VALUE until Attach; a zero handle would be standard input outside Windows.
+    IntPtr hHandle = new IntPtr(-1);
     unsafe Byte* pucILSAllMemory;
 
     unsafe ILS_ALL_MEMORY* pstILSAllMemory;
