@@ -107,22 +107,21 @@ public class PlayTests
     public void Mode2RetriggersEvery800MsWhileTheMasterDataIsValid()
     {
         using Harness game = new Harness("[Control]\nGameMode=2\n");
-        game.Feed("ctrl 0 100 100 C000");
-        Stopwatch stopwatch = Stopwatch.StartNew();
-        while (stopwatch.ElapsedMilliseconds < 1900)
+        void RunFor(int iMilliseconds)
         {
-            game.Frames();
-            Thread.Sleep(10);
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            while (stopwatch.ElapsedMilliseconds < iMilliseconds)
+            {
+                game.Frames();
+                Thread.Sleep(10);
+            }
         }
+        game.Feed("ctrl 0 100 100 C000");
+        RunFor(1900);
         Assert.Equal(new[] { "ctrl 82", "ctrl 82" }, game.Service.Drain());
 
         game.Feed("ctrl 0 100 100 0000");
-        stopwatch.Restart();
-        while (stopwatch.ElapsedMilliseconds < 900)
-        {
-            game.Frames();
-            Thread.Sleep(10);
-        }
+        RunFor(900);
         Assert.Empty(game.Service.Drain());
     }
 

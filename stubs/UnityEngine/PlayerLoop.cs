@@ -62,7 +62,7 @@ namespace UnityEngine
             return false;
         }
 
-        static List<MonoBehaviour> Behaviours() => objects.ToList().SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
+        static List<MonoBehaviour> Behaviours() => objects.SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
 
         /// <summary>
         /// As in Unity, an exception in one callback is logged and the loop goes on.
