@@ -200,7 +200,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
         for (int i = 0; i < 4000; i++)
         {
             chArray[0] = (char)(*pucStringZT++);
-            byte[] bytesCP1252 = enc1252.GetBytes(chArray);
+            byte[] bytesCP1252 = new byte[] { (byte)chArray[0] };
             byte[] bytesUtf16 = Encoding.Convert(enc1252, Encoding.Unicode, bytesCP1252);
             string result = Encoding.Unicode.GetString(bytesUtf16);
             if (chArray[0] == 0)
@@ -366,8 +366,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 else
                     bPointerMasterKeysValid = false;
             }
-            // The comparison uses the value after the 160 offset was removed above.
-            if (dwPointerMasterCamera == 160 && stXYK.dwPointerNumber == SettingsFromMyINI.dwMasterPointer) // Master input coming from the last camera FCF0 == 0xA0
+            // The 160 offset was removed above, so the raw 0xA0 reads as 0 here.
+            if (dwPointerMasterCamera == 0 && stXYK.dwPointerNumber == SettingsFromMyINI.dwMasterPointer) // Master input coming from the last camera FCF0 == 0xA0
             {
                 // default() zeroes the whole command, including the pointer selection, so only the
                 // code is sent.

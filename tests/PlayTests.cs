@@ -116,11 +116,16 @@ public class PlayTests
                 Thread.Sleep(10);
             }
         }
+        // Each master report (camera 0xA0) asks for a sync at once, then the valid data every 800 ms.
         game.Feed("ctrl 0 100 100 C000");
+        game.Frames();
+        Assert.Equal(new[] { "ctrl 82" }, game.Service.Drain());
         RunFor(1900);
         Assert.Equal(new[] { "ctrl 82", "ctrl 82" }, game.Service.Drain());
 
         game.Feed("ctrl 0 100 100 0000");
+        game.Frames();
+        Assert.Equal(new[] { "ctrl 82" }, game.Service.Drain());
         RunFor(900);
         Assert.Empty(game.Service.Drain());
     }
