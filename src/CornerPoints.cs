@@ -223,7 +223,7 @@ public class CornerPoints : MonoBehaviour
                 // Command 82 is sent only while the master data is valid; a missed period is not
                 // made up later.
                 if ( clsILSMemoryInterface.bPointerMasterPosValid == true && clsILSMemoryInterface.bPointerMasterKeysValid == true )
-                    clsILSMemoryInterface.SendControlCommand(82, null);
+                    clsILSMemoryInterface.SendControlCommand(ILSCONSTANTS.ILSCTRLCOMMAND_CORNER_DETECTION_RETRIGGER, null);
 
             }
         }
@@ -260,7 +260,7 @@ public class CornerPoints : MonoBehaviour
                 clsILSMemoryInterface.bPointerMasterButtonLClicked = false;
 
                 // tell the LED that we are doing calibration.
-                clsILSMemoryInterface.SendControlCommand(80, null);
+                clsILSMemoryInterface.SendControlCommand(ILSCONSTANTS.ILSCTRLCOMMAND_CORNER_DETECTION_START, null);
 
                 // start the calibration.
                 iCornerDetectState++;
@@ -488,7 +488,7 @@ public class CornerPoints : MonoBehaviour
                     " BRX: " + dwBRX.ToString("D5") + " BRY: " + dwBRY.ToString("D5"));
 
                 // send the calibration results command to the LED.
-                clsILSMemoryInterface.SendControlCommand(83, dwCalibrationResults);
+                clsILSMemoryInterface.SendControlCommand(ILSCONSTANTS.ILSCTRLCOMMAND_CORNER_DETECTION_SET, dwCalibrationResults);
 
                 txtCenterText.text = "The camera has been calibrated successfully!";
                 // now show show that the process has been finished
@@ -502,7 +502,7 @@ public class CornerPoints : MonoBehaviour
             case 13:
 
                 // tell the LED that we are switching back into the mode where we display cursors
-                clsILSMemoryInterface.SendControlCommand(81, null);
+                clsILSMemoryInterface.SendControlCommand(ILSCONSTANTS.ILSCTRLCOMMAND_CORNER_DETECTION_END, null);
 
                 // set the state machine to a state where it stops until the game is restarted.
                 iCornerDetectState = -1;

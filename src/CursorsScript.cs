@@ -51,7 +51,7 @@ public class CursorsScript : MonoBehaviour
         Vector3 v = new Vector3(0f, 0f, 0f);
 
         // this creates the cursors in order, giving each a color based on its index
-        for (int i = 0; i < 80; i++)
+        for (int i = 0; i < ILSCONSTANTS.TESTNUMPOINTERS; i++)
         {
 
             // make that cursor instance and add it to the cursor array
@@ -98,8 +98,8 @@ public class CursorsScript : MonoBehaviour
         Renderer renderer;
 
         // go through all 80 ILS cursors for whichever ones are still valid
-        int loop = UnityEngine.Random.Range(0, 79);
-        for (int i = 0; i < 80; i++)
+        int loop = UnityEngine.Random.Range(0, ILSCONSTANTS.TESTNUMPOINTERS - 1);
+        for (int i = 0; i < ILSCONSTANTS.TESTNUMPOINTERS; i++)
         {
 
             // to ensure that we don't look at the same pointer first each time, we randomly pick
@@ -107,7 +107,7 @@ public class CursorsScript : MonoBehaviour
             loop++;
             // Wraps the index back to 0, so one pass still visits each of the 80 slots exactly
             // once.
-            if (loop > 79)
+            if (loop > (ILSCONSTANTS.TESTNUMPOINTERS - 1))
                 loop = 0;
 
             // if this ILS pointer is being detected and the position slot is valid
@@ -235,7 +235,7 @@ public class CursorsScript : MonoBehaviour
 
             }
 
-        }   // for (int i = 0; i < 80; i++)
+        }   // for (int i = 0; i < ILSCONSTANTS.TESTNUMPOINTERS; i++)
 
     }   // void Update()
 

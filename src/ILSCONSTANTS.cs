@@ -34,9 +34,9 @@ public static class ILSCONSTANTS
     /// <summary>
     /// Pointer FIFOs hold ILSMAXPOINTERS plus 200 spare entries.
     /// </summary>
-    public const int ILSFIFOSIZECMDPTR = (600 + 200);
-    public const int ILSFIFOSIZEPTRLOGIN = (600 + 200);
-    public const int ILSFIFOSIZEPTRASSIGN = (600 + 200);
+    public const int ILSFIFOSIZECMDPTR = (ILSMAXPOINTERS + 200);
+    public const int ILSFIFOSIZEPTRLOGIN = (ILSMAXPOINTERS + 200);
+    public const int ILSFIFOSIZEPTRASSIGN = (ILSMAXPOINTERS + 200);
     public const int LOGLINECHARS = 256;
     public const int ILSFIFOSIZELOGPROC = 200;
     public const int ILSFIFOSIZELOGXYK = 200;

@@ -22,8 +22,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
     const uint SECTION_MAP_READ = 0x0004;
     const uint SECTION_MAP_EXECUTE = 0x0008;
     const uint SECTION_EXTEND_SIZE = 0x0010;
-    const uint SECTION_ALL_ACCESS = 0x000F0000 | 0x0001 | 0x0002 | 0x0004 | 0x0008 | 0x0010;
-    const uint FILE_MAP_ALL_ACCESS = 0x000F0000 | 0x0001 | 0x0002 | 0x0004 | 0x0008 | 0x0010;
+    const uint SECTION_ALL_ACCESS = STANDARD_RIGHTS_REQUIRED | SECTION_QUERY | SECTION_MAP_WRITE | SECTION_MAP_READ | SECTION_MAP_EXECUTE | SECTION_EXTEND_SIZE;
+    const uint FILE_MAP_ALL_ACCESS = SECTION_ALL_ACCESS;
 
 
     /// <summary>
@@ -151,7 +151,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
         uint dwPointerIndex;
         // Cursors
 
-        for (dwPointerIndex = 0; dwPointerIndex < 600; dwPointerIndex++)
+        for (dwPointerIndex = 0; dwPointerIndex < ILSCONSTANTS.ILSMAXPOINTERS; dwPointerIndex++)
         {
             flPointerX[dwPointerIndex] = 0.0f;
             flPointerY[dwPointerIndex] = 0.0f;
@@ -165,9 +165,9 @@ public partial class ILSMemoryInterface : MonoBehaviour
 
 
         // We clear the flag about valid commands
-        for (dwPointerIndex = 0; dwPointerIndex < 10; dwPointerIndex++)
+        for (dwPointerIndex = 0; dwPointerIndex < ILSCONSTANTS.NUMCOMMANDS; dwPointerIndex++)
         {
-            for (int i = 0; i < 600; i++)
+            for (int i = 0; i < ILSCONSTANTS.ILSMAXPOINTERS; i++)
                 dwCommandCollector[dwPointerIndex, i] = 0x0000;
             dwCommandChanged[dwPointerIndex] = 0x0000;
 
@@ -280,7 +280,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
             ILSXYK stXYK;
             FIFOXYK_Read(dwCamera, &stXYK);
             // Pointer numbers of 80 or more are read and discarded, which keeps the FIFO draining.
-            if (stXYK.dwPointerNumber < 80)
+            if (stXYK.dwPointerNumber < ILSCONSTANTS.TESTNUMPOINTERS)
             {
                 // Both bits 0xC000 must be set for the position to count; otherwise the last X/Y
                 // stay stored but are marked invalid.
@@ -374,7 +374,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 ILSPCMD stPCMD = default(ILSPCMD);
                 
                 // Now we send out a CTRL G2C CMD with requests the internal F2C pointers to be synced to the master pointer 
-                stPCMD.dwCommandCode = 82;
+                stPCMD.dwCommandCode = ILSCONSTANTS.ILSCTRLCOMMAND_CORNER_DETECTION_RETRIGGER;
                 FIFOPCMDSCTRL_Write(&stPCMD);
             }
         }
@@ -388,7 +388,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
         uint dwPointer, dwPointerIndex;
         // Clears the edge-detected clicks each frame. The updater calls this every frame, so a
         // click flag lasts one frame unless Update sets it again.
-        for (dwPointerIndex = 0; dwPointerIndex < 80; dwPointerIndex++)
+        for (dwPointerIndex = 0; dwPointerIndex < ILSCONSTANTS.TESTNUMPOINTERS; dwPointerIndex++)
         {
             bPointerButtonLClicked[dwPointerIndex] = false;
             bPointerButtonRClicked[dwPointerIndex] = false;
@@ -418,7 +418,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
         ILSPCMD stPCMD = default(ILSPCMD);
         // Sent all CMDs that have a new entry
 
-        for (i = 0; i < 10; i++)
+        for (i = 0; i < ILSCONSTANTS.NUMCOMMANDS; i++)
         {
             // Zero shifted by any amount is zero, so this is true for any slot with a non-zero
             // changed flag.
@@ -430,7 +430,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 {
                     // Copies 600 uints (2400 bytes), one per pointer, into the command's selection
                     // field. That field must hold at least that many bytes.
-                    UnsafeUtility.MemCpy(stPCMD.dwPointerSelect, pSrc, 600 * 4);
+                    UnsafeUtility.MemCpy(stPCMD.dwPointerSelect, pSrc, ILSCONSTANTS.ILSMAXPOINTERS * 4);
                 }
                 FIFOPCMDS_Write(dwPointer, &stPCMD);
                 // Clear the flags
@@ -438,7 +438,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 // Clear the commands for that command index
                 fixed (uint* pDst = &dwCommandCollector[i, 0])
                 {
-                    UnsafeUtility.MemSet(pDst, 0x00, 600 * 4);
+                    UnsafeUtility.MemSet(pDst, 0x00, ILSCONSTANTS.ILSMAXPOINTERS * 4);
                 }
             }
         }
@@ -447,20 +447,20 @@ public partial class ILSMemoryInterface : MonoBehaviour
     /// <summary>
     /// Per-pointer state indexed by pointer number, filled by Update and read by game code.
     /// </summary>
-    public float[] flPointerX = new float[600];
-    public float[] flPointerY = new float[600];
-    public bool[] bPointerPosValid = new bool[600];
-    public bool[] bPointerKeysValid = new bool[600];
-    public bool[] bPointerButtonLPressed = new bool[600];
-    public bool[] bPointerButtonRPressed = new bool[600];
-    public bool[] bPointerButtonLClicked = new bool[600];
-    public bool[] bPointerButtonRClicked = new bool[600];
-    public uint[] dwCommandChanged = new uint[10];
+    public float[] flPointerX = new float[ILSCONSTANTS.ILSMAXPOINTERS];
+    public float[] flPointerY = new float[ILSCONSTANTS.ILSMAXPOINTERS];
+    public bool[] bPointerPosValid = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    public bool[] bPointerKeysValid = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    public bool[] bPointerButtonLPressed = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    public bool[] bPointerButtonRPressed = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    public bool[] bPointerButtonLClicked = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    public bool[] bPointerButtonRClicked = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    public uint[] dwCommandChanged = new uint[ILSCONSTANTS.NUMCOMMANDS];
     /// <summary>
     /// Game code sets entries in one of ten command slots and marks the slot in dwCommandChanged;
     /// UpdateCommands sends and clears both.
     /// </summary>
-    public uint[,] dwCommandCollector = new uint[10, 600];
+    public uint[,] dwCommandCollector = new uint[ILSCONSTANTS.NUMCOMMANDS, ILSCONSTANTS.ILSMAXPOINTERS];
     public float flTopLeftX;
     public float flTopLeftY;
     public float flBottomRightX;
@@ -496,8 +496,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
     /// <summary>
     /// Up to 16 per-camera FIFOs, all set by Attach. Only camera 0 is used here.
     /// </summary>
-    unsafe ILS_FIFO_C2G_POINTER_XYK*[] pstFifoC2GXYK = new ILS_FIFO_C2G_POINTER_XYK*[16];
-    unsafe ILS_FIFO_G2C_POINTER_COMMANDS*[] pstFifoG2CPointerCommand = new ILS_FIFO_G2C_POINTER_COMMANDS*[16];
+    unsafe ILS_FIFO_C2G_POINTER_XYK*[] pstFifoC2GXYK = new ILS_FIFO_C2G_POINTER_XYK*[ILSCONSTANTS.ILSMAXCAMS];
+    unsafe ILS_FIFO_G2C_POINTER_COMMANDS*[] pstFifoG2CPointerCommand = new ILS_FIFO_G2C_POINTER_COMMANDS*[ILSCONSTANTS.ILSMAXCAMS];
 
     bool bAttachSuccessful;
     bool bUpdatePrintedSharedMemoryError;
@@ -506,8 +506,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
     bool bPointerMasterButtonLPressedLast;
     bool bPointerMasterButtonRPressedLast;
 
-    bool[] bPointerButtonLPressedLast = new bool[600];
-    bool[] bPointerButtonRPressedLast = new bool[600];
+    bool[] bPointerButtonLPressedLast = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
+    bool[] bPointerButtonRPressedLast = new bool[ILSCONSTANTS.ILSMAXPOINTERS];
     
 
     /// <summary>
@@ -538,7 +538,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 return true;
             return false;
         }
-        if ((*pstFifoC2GXYK[dwCamera]).dwWriteIndex == (*pstFifoC2GXYK[dwCamera]).dwReadIndex + 16000 - 1)
+        if ((*pstFifoC2GXYK[dwCamera]).dwWriteIndex == (*pstFifoC2GXYK[dwCamera]).dwReadIndex + ILSCONSTANTS.ILSFIFOSIZEXYK - 1)
             return true;
         return false;
     }
@@ -546,14 +546,14 @@ public partial class ILSMemoryInterface : MonoBehaviour
     {
         // Example: read 15990 and write 10 give 16000 + 10 - 15990 = 20 entries.
         if ((*pstFifoC2GXYK[dwCamera]).dwWriteIndex < (*pstFifoC2GXYK[dwCamera]).dwReadIndex)
-            return 16000 + (*pstFifoC2GXYK[dwCamera]).dwWriteIndex - (*pstFifoC2GXYK[dwCamera]).dwReadIndex;
+            return ILSCONSTANTS.ILSFIFOSIZEXYK + (*pstFifoC2GXYK[dwCamera]).dwWriteIndex - (*pstFifoC2GXYK[dwCamera]).dwReadIndex;
         return (*pstFifoC2GXYK[dwCamera]).dwWriteIndex - (*pstFifoC2GXYK[dwCamera]).dwReadIndex;
     }
     unsafe uint FIFOXYK_GetNumFreeEntries(uint dwCamera)
     {
         if ((*pstFifoC2GXYK[dwCamera]).dwWriteIndex < (*pstFifoC2GXYK[dwCamera]).dwReadIndex)
             return (*pstFifoC2GXYK[dwCamera]).dwReadIndex - (*pstFifoC2GXYK[dwCamera]).dwWriteIndex - 1;
-        return 16000 + (*pstFifoC2GXYK[dwCamera]).dwReadIndex - (*pstFifoC2GXYK[dwCamera]).dwWriteIndex - 1;
+        return ILSCONSTANTS.ILSFIFOSIZEXYK + (*pstFifoC2GXYK[dwCamera]).dwReadIndex - (*pstFifoC2GXYK[dwCamera]).dwWriteIndex - 1;
     }
 
     /// <summary>
@@ -584,21 +584,21 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 return true;
             return false;
         }
-        if ((*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex == (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex + 800 - 1)
+        if ((*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex == (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex + ILSCONSTANTS.ILSFIFOSIZECMDPTR - 1)
             return true;
         return false;
     }
     unsafe uint FIFOPCMDS_GetNumCurrentEntries(uint dwCamera)
     {
         if ((*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex < (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex)
-            return 800 + (*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex - (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex;
+            return ILSCONSTANTS.ILSFIFOSIZECMDPTR + (*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex - (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex;
         return (*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex - (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex;
     }
     unsafe uint FIFOPCMDS_GetNumFreeEntries(uint dwCamera)
     {
         if ((*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex < (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex)
             return (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex - (*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex - 1;
-        return 800 + (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex - (*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex - 1;
+        return ILSCONSTANTS.ILSFIFOSIZECMDPTR + (*pstFifoG2CPointerCommand[dwCamera]).dwReadIndex - (*pstFifoG2CPointerCommand[dwCamera]).dwWriteIndex - 1;
     }
 
 
@@ -627,21 +627,21 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 return true;
             return false;
         }
-        if ((*pstFifoC2GXYKCtrl).dwWriteIndex == (*pstFifoC2GXYKCtrl).dwReadIndex + 16000 - 1)
+        if ((*pstFifoC2GXYKCtrl).dwWriteIndex == (*pstFifoC2GXYKCtrl).dwReadIndex + ILSCONSTANTS.ILSFIFOSIZEXYK - 1)
             return true;
         return false;
     }
     unsafe uint FIFOXYKCTRL_GetNumCurrentEntries()
     {
         if ((*pstFifoC2GXYKCtrl).dwWriteIndex < (*pstFifoC2GXYKCtrl).dwReadIndex)
-            return 16000 + (*pstFifoC2GXYKCtrl).dwWriteIndex - (*pstFifoC2GXYKCtrl).dwReadIndex;
+            return ILSCONSTANTS.ILSFIFOSIZEXYK + (*pstFifoC2GXYKCtrl).dwWriteIndex - (*pstFifoC2GXYKCtrl).dwReadIndex;
         return (*pstFifoC2GXYKCtrl).dwWriteIndex - (*pstFifoC2GXYKCtrl).dwReadIndex;
     }
     unsafe uint FIFOXYKCTRL_GetNumFreeEntries()
     {
         if ((*pstFifoC2GXYKCtrl).dwWriteIndex < (*pstFifoC2GXYKCtrl).dwReadIndex)
             return (*pstFifoC2GXYKCtrl).dwReadIndex - (*pstFifoC2GXYKCtrl).dwWriteIndex - 1;
-        return 16000 + (*pstFifoC2GXYKCtrl).dwReadIndex - (*pstFifoC2GXYKCtrl).dwWriteIndex - 1;
+        return ILSCONSTANTS.ILSFIFOSIZEXYK + (*pstFifoC2GXYKCtrl).dwReadIndex - (*pstFifoC2GXYKCtrl).dwWriteIndex - 1;
     }
 
     unsafe void FIFOPCMDSCTRL_Flush()
@@ -665,20 +665,20 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 return true;
             return false;
         }
-        if ((*pstFifoG2CPointerCommandCtrl).dwWriteIndex == (*pstFifoG2CPointerCommandCtrl).dwReadIndex + 800 - 1)
+        if ((*pstFifoG2CPointerCommandCtrl).dwWriteIndex == (*pstFifoG2CPointerCommandCtrl).dwReadIndex + ILSCONSTANTS.ILSFIFOSIZECMDPTR - 1)
             return true;
         return false;
     }
     unsafe uint FIFOPCMDSCTRL_GetNumCurrentEntries()
     {
         if ((*pstFifoG2CPointerCommandCtrl).dwWriteIndex < (*pstFifoG2CPointerCommandCtrl).dwReadIndex)
-            return 800 + (*pstFifoG2CPointerCommandCtrl).dwWriteIndex - (*pstFifoG2CPointerCommandCtrl).dwReadIndex;
+            return ILSCONSTANTS.ILSFIFOSIZECMDPTR + (*pstFifoG2CPointerCommandCtrl).dwWriteIndex - (*pstFifoG2CPointerCommandCtrl).dwReadIndex;
         return (*pstFifoG2CPointerCommandCtrl).dwWriteIndex - (*pstFifoG2CPointerCommandCtrl).dwReadIndex;
     }
     unsafe uint FIFOPCMDSCTRL_GetNumFreeEntries()
     {
         if ((*pstFifoG2CPointerCommandCtrl).dwWriteIndex < (*pstFifoG2CPointerCommandCtrl).dwReadIndex)
             return (*pstFifoG2CPointerCommandCtrl).dwReadIndex - (*pstFifoG2CPointerCommandCtrl).dwWriteIndex - 1;
-        return 800 + (*pstFifoG2CPointerCommandCtrl).dwReadIndex - (*pstFifoG2CPointerCommandCtrl).dwWriteIndex - 1;
+        return ILSCONSTANTS.ILSFIFOSIZECMDPTR + (*pstFifoG2CPointerCommandCtrl).dwReadIndex - (*pstFifoG2CPointerCommandCtrl).dwWriteIndex - 1;
     }
 };

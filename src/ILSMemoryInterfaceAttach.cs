@@ -86,7 +86,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
     {
         pstEntriesXYK = (ILSXYK*)(pstFifo + 1);
         *pstXYK = pstEntriesXYK[(*pstFifo).dwReadIndex];
-        (*pstFifo).dwReadIndex = ((*pstFifo).dwReadIndex + 1) % 16000;
+        (*pstFifo).dwReadIndex = ((*pstFifo).dwReadIndex + 1) % ILSCONSTANTS.ILSFIFOSIZEXYK;
     }
 
     /// <summary>
@@ -109,6 +109,6 @@ public partial class ILSMemoryInterface : MonoBehaviour
     {
         pstEntriesPCMD = (ILSPCMD*)(pstFifo + 1);
         pstEntriesPCMD[(*pstFifo).dwWriteIndex] = *pstPCMD;
-        (*pstFifo).dwWriteIndex = ((*pstFifo).dwWriteIndex + 1) % 800;
+        (*pstFifo).dwWriteIndex = ((*pstFifo).dwWriteIndex + 1) % ILSCONSTANTS.ILSFIFOSIZECMDPTR;
     }
 }

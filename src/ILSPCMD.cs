@@ -5,5 +5,5 @@ internal unsafe struct ILSPCMD
     /// ILSMAXPOINTERS.
     /// </summary>
     public uint dwCommandCode;
-    public fixed uint dwPointerSelect[600];
+    public fixed uint dwPointerSelect[ILSCONSTANTS.ILSMAXPOINTERS];
   }

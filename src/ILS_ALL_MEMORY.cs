@@ -8,10 +8,10 @@ internal unsafe struct ILS_ALL_MEMORY
     public uint dwVersionOfStructure;
     public uint dwOfsILS_PROPERTIES;
     public uint dwOfsILS_COMMAND_STATUS;
-    public fixed uint dwOfsILS_FIFO_C2G_POINTER_XYK[16];
-    public fixed uint dwOfsILS_FIFO_G2C_POINTER_COMMANDS[16];
-    public fixed uint dwOfsILS_FIFO_C2G_POINTER_LOGIN[16];
-    public fixed uint dwOfsILS_FIFO_G2C_POINTER_ASSIGN[16];
+    public fixed uint dwOfsILS_FIFO_C2G_POINTER_XYK[ILSCONSTANTS.ILSMAXCAMS];
+    public fixed uint dwOfsILS_FIFO_G2C_POINTER_COMMANDS[ILSCONSTANTS.ILSMAXCAMS];
+    public fixed uint dwOfsILS_FIFO_C2G_POINTER_LOGIN[ILSCONSTANTS.ILSMAXCAMS];
+    public fixed uint dwOfsILS_FIFO_G2C_POINTER_ASSIGN[ILSCONSTANTS.ILSMAXCAMS];
     public uint dwOfsILS_FIFO_C2L_LOG_PROC;
     public uint dwOfsILS_FIFO_C2L_LOG_XYK;
     public uint dwOfsILS_FIFO_C2L_LOG_PTRCMD;
