@@ -193,17 +193,14 @@ public partial class ILSMemoryInterface : MonoBehaviour
     public unsafe string ConvertStringZTCP1252toString(Byte* pucStringZT)
     {
         string strResultString = "";
-        char[] chArray = new char[1];
         // Encoding 1252 needs a code-page provider on .NET Standard; without one GetEncoding
         // throws.
         Encoding enc1252 = Encoding.GetEncoding(1252);
         for (int i = 0; i < 4000; i++)
         {
-            chArray[0] = (char)(*pucStringZT++);
-            byte[] bytesCP1252 = new byte[] { (byte)chArray[0] };
-            byte[] bytesUtf16 = Encoding.Convert(enc1252, Encoding.Unicode, bytesCP1252);
-            string result = Encoding.Unicode.GetString(bytesUtf16);
-            if (chArray[0] == 0)
+            byte[] bytesCP1252 = new byte[] { *pucStringZT++ };
+            string result = enc1252.GetString(bytesCP1252);
+            if (bytesCP1252[0] == 0)
                 break;
             strResultString += result;
         }
@@ -289,8 +286,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
                     bPointerPosValid[stXYK.dwPointerNumber] = true;
                     // Incoming coordinates span 0 to 65535 across the view. Example: dwX 32768
                     // with a width of 16 and a left edge of -8 gives 0, the centre.
-                    flPointerX[stXYK.dwPointerNumber] = flTopLeftX + flDirX * (float)stXYK.dwX * flWidth / 65536.0f;
-                    flPointerY[stXYK.dwPointerNumber] = flTopLeftY + flDirY * (float)stXYK.dwY * flHeight / 65536.0f;
+                    flPointerX[stXYK.dwPointerNumber] = flTopLeftX + flDirX * stXYK.dwX * flWidth / 65536.0f;
+                    flPointerY[stXYK.dwPointerNumber] = flTopLeftY + flDirY * stXYK.dwY * flHeight / 65536.0f;
                 }
                 else
                     bPointerPosValid[stXYK.dwPointerNumber] = false;
@@ -337,8 +334,8 @@ public partial class ILSMemoryInterface : MonoBehaviour
                 if ((stXYK.dwKey & 0xC000) == 0xC000)
                 {
                     bPointerMasterPosValid = true;
-                    flPointerMasterX = flTopLeftX + flDirX * (float)stXYK.dwX * flWidth / 65536.0f;
-                    flPointerMasterY = flTopLeftY + flDirY * (float)stXYK.dwY * flHeight / 65536.0f;
+                    flPointerMasterX = flTopLeftX + flDirX * stXYK.dwX * flWidth / 65536.0f;
+                    flPointerMasterY = flTopLeftY + flDirY * stXYK.dwY * flHeight / 65536.0f;
                     dwPointerMasterX = stXYK.dwX;
                     dwPointerMasterY = stXYK.dwY;
                 }
@@ -420,9 +417,7 @@ public partial class ILSMemoryInterface : MonoBehaviour
 
         for (i = 0; i < ILSCONSTANTS.NUMCOMMANDS; i++)
         {
-            // Zero shifted by any amount is zero, so this is true for any slot with a non-zero
-            // changed flag.
-            if (dwCommandChanged[i] != (0 << (int)i))
+            if (dwCommandChanged[i] != 0)
             {
                 // Slot i is sent with command code 160 + i.
                 stPCMD.dwCommandCode = i + 160;

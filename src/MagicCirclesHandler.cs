@@ -117,15 +117,15 @@ public class MagicCirclesHandler : MonoBehaviour
                         {
                             if (j1 == 0)
                             {
-                                myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_LED_ON_500MSEC_RED;
+                                myIndex = ILSCONSTANTS.ILSPTRCOMMAND_LED_ON_500MSEC_RED;
                             }
                             if (j1 == 1)
                             {
-                                myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_LED_ON_500MSEC_YELLOW;
+                                myIndex = ILSCONSTANTS.ILSPTRCOMMAND_LED_ON_500MSEC_YELLOW;
                             }
                             if (j1 == 2)
                             {
-                                myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_LED_ON_500MSEC_GREEN;
+                                myIndex = ILSCONSTANTS.ILSPTRCOMMAND_LED_ON_500MSEC_GREEN;
                             }
                         }
                         else
@@ -134,15 +134,15 @@ public class MagicCirclesHandler : MonoBehaviour
                             {
                                 if (j1 == 0)
                                 {
-                                    myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_SHORT;
+                                    myIndex = ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_SHORT;
                                 }
                                 if (j1 == 1)
                                 {
-                                    myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_NORMAL;
+                                    myIndex = ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_NORMAL;
                                 }
                                 if (j1 == 2)
                                 {
-                                    myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_LONG;
+                                    myIndex = ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_LONG;
                                 }
                             }
                             // Evaluated after the left-button check, so the right-button command
@@ -151,15 +151,15 @@ public class MagicCirclesHandler : MonoBehaviour
                             {
                                 if (j1 == 0)
                                 {
-                                    myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_SHORT_DOUBLE;
+                                    myIndex = ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_SHORT_DOUBLE;
                                 }
                                 if (j1 == 1)
                                 {
-                                    myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_NORMAL_DOUBLE;
+                                    myIndex = ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_NORMAL_DOUBLE;
                                 }
                                 if (j1 == 2)
                                 {
-                                    myIndex = (uint)ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_LONG_DOUBLE;
+                                    myIndex = ILSCONSTANTS.ILSPTRCOMMAND_VIBRATE_LONG_DOUBLE;
                                 }
                             }                            
                         }
