@@ -121,19 +121,19 @@ public class CornerPoints : MonoBehaviour
             txtCenterText.text = "Click the upper button on the master pointer to start calibration";
 
             // figure out the center of the camera, plus how far away from the camera to plot the corners.
-            float cameraWidthHeight = Camera.main.orthographicSize;
+            float cameraHalfHeight = Camera.main.orthographicSize;
             // orthographicSize is half the view height, so this is half the view width; the
             // corners are placed relative to a camera centred on the world origin.
-            float cameraWidthWidth = Camera.main.aspect * cameraWidthHeight;
+            float cameraHalfWidth = Camera.main.aspect * cameraHalfHeight;
 
             // We use as much of the screen corners as we can, in order to force the pointers to spread out and get good calibration.
             float cornerPointInsideScreenPercentage = 95.0f;
             // The inset uses the half width for both axes, so the vertical inset equals the
             // horizontal one. Example: size 5 and aspect 1.6 give half width 8 and an inset of 8 *
             // 0.05 = 0.4.
-            float cornerPointAdjustment = cameraWidthWidth * ((100f - cornerPointInsideScreenPercentage)/ 100f);
+            float cornerPointAdjustment = cameraHalfWidth * ((100f - cornerPointInsideScreenPercentage)/ 100f);
 
-            // so then we get far left equals - cameraWidthWidth + cornerPointAdjustment, etc.
+            // so then we get far left equals - cameraHalfWidth + cornerPointAdjustment, etc.
             // 
             // the upper left corner goes in the #0 array position.
             for (loop = 0; loop < 4; loop++)
@@ -143,20 +143,20 @@ public class CornerPoints : MonoBehaviour
                 switch (loop)
                 {
                     case 0:
-                        v.x = -cameraWidthWidth + cornerPointAdjustment;
-                        v.y = cameraWidthHeight - cornerPointAdjustment;
+                        v.x = -cameraHalfWidth + cornerPointAdjustment;
+                        v.y = cameraHalfHeight - cornerPointAdjustment;
                         break;
                     case 1:
-                        v.x = cameraWidthWidth - cornerPointAdjustment;
-                        v.y = cameraWidthHeight - cornerPointAdjustment;
+                        v.x = cameraHalfWidth - cornerPointAdjustment;
+                        v.y = cameraHalfHeight - cornerPointAdjustment;
                         break;
                     case 2:
-                        v.x = -cameraWidthWidth + cornerPointAdjustment;
-                        v.y = -cameraWidthHeight + cornerPointAdjustment;
+                        v.x = -cameraHalfWidth + cornerPointAdjustment;
+                        v.y = -cameraHalfHeight + cornerPointAdjustment;
                         break;
                     case 3:
-                        v.x = cameraWidthWidth - cornerPointAdjustment;
-                        v.y = -cameraWidthHeight + cornerPointAdjustment;
+                        v.x = cameraHalfWidth - cornerPointAdjustment;
+                        v.y = -cameraHalfHeight + cornerPointAdjustment;
                         break;
                 }
 

@@ -1,5 +1,6 @@
 /// <summary>
-/// FIFO header; dwWriteIndex and dwReadIndex follow the entries in the ring.
+/// FIFO header for camera-to-game reports; the ring of entries follows it, and dwWriteIndex and
+/// dwReadIndex index that ring.
 /// </summary>
 internal struct ILS_FIFO_C2G_POINTER_XYK
   {
